@@ -212,7 +212,7 @@ namespace UnityEngine
             {
                 var q = new Quaternion(Range(-1, 1), Range(-1, 1), Range(-1, 1), Range(-1, 1));
                 var length = MathF.Sqrt(q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w);
-                return length < 1e-3f ? new Quaternion(0, 0, 0, 1) : new Quaternion(q.x / length, q.y / length, q.z / length, q.w / length);
+                return new Quaternion(q.x / length, q.y / length, q.z / length, q.w / length);
             }
         }
 
