@@ -4,8 +4,7 @@ using System;
 using UnityEngine;
 
 var scene = new Scene();
-Engine.Send(scene.Spawner, "Awake");
-Engine.Send(scene.Spawner, "Start");
+scene.Start();
 var sleep = Screen.sleepTimeout == SleepTimeout.NeverSleep ? "never" : Screen.sleepTimeout.ToString();
 Console.WriteLine($"frame rate {Application.targetFrameRate}, vSync {QualitySettings.vSyncCount}, sleep {sleep}");
 Console.WriteLine(scene.Report());

@@ -50,6 +50,13 @@ public class Scene
         Spawner.PanelAbout = Closed("PanelAbout");
     }
 
+    // The engine's first calls to the spawner.
+    public void Start()
+    {
+        Engine.Send(Spawner, "Awake");
+        Engine.Send(Spawner, "Start");
+    }
+
     void Wire(string field, object value) =>
         typeof(SpawnDices).GetField(field, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase).SetValue(Spawner, value);
 

@@ -179,7 +179,7 @@ namespace UnityEngine
                 waiting.Add((routine, Time.time + (routine.Current is WaitForSeconds wait ? wait.seconds : 0)));
         }
 
-        // Empties the scene, the clock and the settings, for a new scene in the same process.
+        // Empties the scene and the clock and sets the engine's defaults, for each new scene.
         public static void Reset()
         {
             Scene.Clear();
@@ -197,7 +197,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float timeScale = 1;
+        public static float timeScale;
     }
 
     public static class Random
@@ -262,7 +262,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int sleepTimeout = SleepTimeout.SystemSetting;
+        public static int sleepTimeout;
         public static ScreenOrientation orientation;
     }
 
@@ -274,11 +274,11 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        public static int vSyncCount = 1;
+        public static int vSyncCount;
     }
 
     public static class Application
     {
-        public static int targetFrameRate = -1;
+        public static int targetFrameRate;
     }
 }

@@ -20,8 +20,7 @@ public class SpawnDicesTests
     static Scene Start()
     {
         var scene = new Scene();
-        Engine.Send(scene.Spawner, "Awake");
-        Engine.Send(scene.Spawner, "Start");
+        scene.Start();
         return scene;
     }
 
@@ -38,10 +37,8 @@ public class SpawnDicesTests
     [Fact]
     public void StartUpCapsTheFrameRateNeverSleepsAndRollsOneOfEachDnDDie()
     {
-        var scene = new Scene();
-        Engine.Send(scene.Spawner, "Awake");
+        var scene = Start();
         Assert.Equal((0, 30), (QualitySettings.vSyncCount, Application.targetFrameRate));
-        Engine.Send(scene.Spawner, "Start");
         Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
         Do(scene, "roll");
         Assert.Equal(DnD, Table());
@@ -160,7 +157,7 @@ public class SpawnDicesTests
         var scene = new Scene();
         scene.Toggles[0].isOn = false;
         scene.Toggles[1].isOn = false;
-        Engine.Send(scene.Spawner, "Start");
+        scene.Start();
         Assert.Equal("3 0 1 1 1 1 1 1 1 1 1 1 1 1", string.Join(" ", scene.Labels.Select(label => label.text)));
         Assert.Equal((false, true), (scene.Toggles[0].isOn, scene.Toggles[1].isOn));
         Assert.Equal((true, false), (scene.Spawner.PanelDnD.activeSelf, scene.Spawner.PanelDescent.activeSelf));
