@@ -461,19 +461,14 @@ public class SpawnDices : MonoBehaviour {
     string DiceCounterToString(List<int> dc)
     {
         // [1, 2, 0] becomes "1 2 0 " and then "1 2 0" after Trim.
-        var tmp = dc.Aggregate(string.Empty, (current, i) => current + i.ToString() + " ");
-        tmp = tmp.Trim();
-        return tmp;
+        return dc.Aggregate(string.Empty, (current, i) => current + i.ToString() + " ").Trim();
     }
 
     List<int> StringToDiceCounter(string s)
     {
-        List<string> tmp = new List<string>();
-        tmp = s.Split(' ').ToList();
         // Empty tokens are dropped, so doubled or trailing spaces are harmless. A non-numeric
         // token makes Convert.ToInt32 throw and aborts loading.
-        var tmpr = tmp.Where(ss => !string.IsNullOrEmpty(ss)).Select(ss => System.Convert.ToInt32(ss)).ToList();
-        return tmpr;
+        return s.Split(' ').Where(ss => !string.IsNullOrEmpty(ss)).Select(ss => System.Convert.ToInt32(ss)).ToList();
     }
 
     public void ShowSettings()
